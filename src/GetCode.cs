@@ -10,6 +10,11 @@ namespace Braravel.Web
     /// </summary>
     public class GetCode
     {
+        static GetCode()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);//gb2312、gbk、big5 等编码
+        }
+
         /// <summary>
         /// Decodes once with the system default to find the declared charset, then decodes the same
         /// bytes again with the chosen charset. A non-empty charSet argument overrides the page's

@@ -48,6 +48,10 @@ namespace Braravel.Web
     // 通过页面的返回值，得到IP地址及地理位置 
     public class GetAutoPostIPADD
     {
+        static GetAutoPostIPADD()
+        {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);//GB2312 编码
+        }
 
         /// <summary>
         /// Returns the text between the Label1 span tags of the lookup page, or the exception
