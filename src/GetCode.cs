@@ -27,17 +27,26 @@ namespace Braravel.Web
                 url = "http://" + url + "";
             }
 
-            WebClient webClient = new WebClient();
+            using WebClient webClient = new WebClient();
             webClient.Credentials = CredentialCache.DefaultCredentials;
             Byte[] pageData = webClient.DownloadData(url); //从指定网站下载数据 
             string pageHtml = Encoding.Default.GetString(pageData);//默认编码
 
             #region 从Html的头部获取编码
 
-            Match charSetMatch = Regex.Match(pageHtml, "<meta([^<]*)charset=([^<]*)\"", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            Match charSetMatch = Regex.Match(pageHtml, "<meta([^<]*)charset=\"?([^<\"]*)\"", RegexOptions.IgnoreCase | RegexOptions.Multiline);
             string webCharSet = charSetMatch.Groups[2].Value;
 
-            // When the page declares no charset the group value is empty, so utf-8 is used.
+            // When the page declares no charset, or one that the runtime does not know, utf-8 is used.
+            try
+            {
+                Encoding.GetEncoding(webCharSet);
+            }
+            catch (ArgumentException)
+            {
+                webCharSet = "";
+            }
+
             if (webCharSet == null || webCharSet == "")
             {
                 webCharSet = "utf-8";

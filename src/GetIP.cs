@@ -19,7 +19,7 @@ namespace Braravel.Web
             {
                 string strURL = "http://tools.cnbytes.net/IP/GetIP.aspx";
                 HttpWebRequest myReq = (HttpWebRequest)HttpWebRequest.Create(strURL);
-                HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
+                using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
                 StreamReader sr = new StreamReader(myStream);
                 string strRet = sr.ReadToEnd().ToString();
@@ -66,7 +66,7 @@ namespace Braravel.Web
                 IPAddress newip = IPAddress.Parse(stringIP);
                 string strURL = @"http://tools.cnbytes.net/IP/AutoQuery.aspx?IP=" + newip + "";
                 HttpWebRequest myReq = (HttpWebRequest)HttpWebRequest.Create(strURL);
-                HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
+                using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
                 StreamReader sr = new StreamReader(myStream);
                 string strRet = sr.ReadToEnd().ToString();
@@ -75,9 +75,8 @@ namespace Braravel.Web
 
                 #region 匹配结果，得到数值
 
-                string pattern = @"<span id=""Label1"">.*</span>";
-                // Singleline lets the greedy .* cross newlines, so the match runs to the last
-                // closing span in the page.
+                string pattern = @"<span id=""Label1"">.*?</span>";
+                // Singleline lets .*? cross newlines; being lazy, it stops at the first closing span.
                 Regex rg = new Regex(pattern, RegexOptions.Singleline);
                 string rgStr = rg.Match(strRet).ToString();
                 string result1 = Regex.Replace(rgStr, @"<span id=""Label1"">", "");
@@ -105,7 +104,7 @@ namespace Braravel.Web
             {
                 string strURL = "http://fw.qq.com/ipaddress";
                 HttpWebRequest myReq = (HttpWebRequest)HttpWebRequest.Create(strURL);
-                HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
+                using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
                 // The reply is read as GB2312 so the place names decode correctly.
                 StreamReader sr = new StreamReader(myStream, System.Text.Encoding.GetEncoding("GB2312"));

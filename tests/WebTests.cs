@@ -48,19 +48,22 @@ namespace Braravel.Web.Tests
         }
 
         [Fact]
-        public void GetHtmlCode_DecodesByDeclarationOverrideOrUtf8()
+        public void GetHtmlCode_DecodesByDeclarationOverrideOrUtf8ForUnknown()
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls("http://127.0.0.1:0");
             using var pages = builder.Build();
             pages.MapGet("/gb", () => Results.Bytes(CodePagesEncodingProvider.Instance.GetEncoding("GB2312").GetBytes(
                 $"<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=gb2312\"><title>{Title}</title></head></html>"), "text/html"));
-            pages.MapGet("/plain", () => Results.Bytes(Encoding.UTF8.GetBytes($"<html><title>{Title}</title></html>"), "text/html"));
+            pages.MapGet("/short", () => Results.Bytes(CodePagesEncodingProvider.Instance.GetEncoding("GB2312").GetBytes(
+                $"<html><head><meta charset=\"gb2312\"><title>{Title}</title></head></html>"), "text/html"));
+            pages.MapGet("/plain", () => Results.Bytes(Encoding.UTF8.GetBytes($"<html><meta charset=\"x-none\"><title>{Title}</title></html>"), "text/html"));
             pages.Start();
             string site = pages.Urls.First();
 
             Assert.Contains(Title, GetCode.GetHtmlCode(site.Substring("http://".Length) + "/gb", ""));
             Assert.DoesNotContain(Title, GetCode.GetHtmlCode(site + "/gb", "utf-8"));
+            Assert.Contains(Title, GetCode.GetHtmlCode(site + "/short", null));
             Assert.Contains(Title, GetCode.GetHtmlCode(site + "/plain", null));
         }
 

@@ -37,7 +37,7 @@ public static class Program
         {
             var place = Find(IP);
             string text = place == null ? IP + " 未知地址" : $"{IP} {place.Value.Province} {place.Value.City}";
-            return Results.Content($"<html><body>查询结果：<span id=\"Label1\">{WebUtility.HtmlEncode(text)}</span></body></html>", "text/html; charset=utf-8");
+            return Results.Content($"<html><body>查询结果：<span id=\"Label1\">{WebUtility.HtmlEncode(text)}</span> <span id=\"Source\">本地表</span></body></html>", "text/html; charset=utf-8");
         }).RequireHost("tools.cnbytes.net");
 
         app.MapGet("/ipaddress", (HttpContext context) =>
