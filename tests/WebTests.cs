@@ -53,9 +53,10 @@ namespace Braravel.Web.Tests
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls("http://127.0.0.1:0");
             using var pages = builder.Build();
-            pages.MapGet("/gb", () => Results.Bytes(CodePagesEncodingProvider.Instance.GetEncoding("GB2312").GetBytes(
+            Encoding gb2312 = CodePagesEncodingProvider.Instance.GetEncoding("GB2312");
+            pages.MapGet("/gb", () => Results.Bytes(gb2312.GetBytes(
                 $"<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=gb2312\"><title>{Title}</title></head></html>"), "text/html"));
-            pages.MapGet("/short", () => Results.Bytes(CodePagesEncodingProvider.Instance.GetEncoding("GB2312").GetBytes(
+            pages.MapGet("/short", () => Results.Bytes(gb2312.GetBytes(
                 $"<html><head><meta charset=\"gb2312\"><title>{Title}</title></head></html>"), "text/html"));
             pages.MapGet("/plain", () => Results.Bytes(Encoding.UTF8.GetBytes($"<html><meta charset=\"x-none\"><title>{Title}</title></html>"), "text/html"));
             pages.Start();
