@@ -22,7 +22,7 @@ namespace Braravel.Web
                 using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
                 StreamReader sr = new StreamReader(myStream);
-                string strRet = sr.ReadToEnd().ToString();
+                string strRet = sr.ReadToEnd();
                 HttpWResp.Close();
                 myReq.Abort();
 
@@ -69,7 +69,7 @@ namespace Braravel.Web
                 using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
                 StreamReader sr = new StreamReader(myStream);
-                string strRet = sr.ReadToEnd().ToString();
+                string strRet = sr.ReadToEnd();
                 HttpWResp.Close();
                 myReq.Abort();
 
@@ -108,7 +108,7 @@ namespace Braravel.Web
                 Stream myStream = HttpWResp.GetResponseStream();
                 // The reply is read as GB2312 so the place names decode correctly.
                 StreamReader sr = new StreamReader(myStream, System.Text.Encoding.GetEncoding("GB2312"));
-                string QQInfo = sr.ReadToEnd().ToString();
+                string QQInfo = sr.ReadToEnd();
                 HttpWResp.Close();
                 myReq.Abort();
 
