@@ -24,7 +24,7 @@ namespace Braravel.Web
         {
             if (!url.StartsWith("http://") && !url.StartsWith("https://"))
             {
-                url = "http://" + url + "";
+                url = "http://" + url;
             }
 
             using WebClient webClient = new WebClient();

@@ -64,7 +64,7 @@ namespace Braravel.Web
                 // Parse throws on malformed input, which the catch turns into the returned
                 // message.
                 IPAddress newip = IPAddress.Parse(stringIP);
-                string strURL = @"http://tools.cnbytes.net/IP/AutoQuery.aspx?IP=" + newip + "";
+                string strURL = @"http://tools.cnbytes.net/IP/AutoQuery.aspx?IP=" + newip;
                 HttpWebRequest myReq = (HttpWebRequest)HttpWebRequest.Create(strURL);
                 using HttpWebResponse HttpWResp = (HttpWebResponse)myReq.GetResponse();
                 Stream myStream = HttpWResp.GetResponseStream();
